@@ -1,0 +1,69 @@
+using ReadExcel.CSharp.BusinessApplications.Common;
+using ReadExcel.CSharp.helper;
+using System;
+using System.Data;
+using System.Data.SqlClient;
+
+
+
+namespace ReadExcel.CSharp.BusinessApplications.Fanli
+{
+    public class TplusFanliOrderApp : TPlusSystemApplication
+    {
+        /// <summary>
+        /// 根据范围批量生成TPLUS返利发货单
+        /// </summary>
+        /// <param name="StartVoucherDate"></param>
+        /// <param name="EndVoucherDate"></param>
+        /// <param name="CurrentUserCode"></param>
+        /// <returns></returns>
+        public bool ExecuteStoreProcduce_BatchCreateTplusFanliOrder(DateTime StartVoucherDate, DateTime EndVoucherDate, string CurrentUserCode)
+        {
+            try
+            {
+                string sDBConnectionString = base.CompanyDBConnectionString;
+                // A 300-second timeout, longer than the other calls, because the procedure creates
+                // documents for the whole date range.
+                SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 300);
+                string sSql = "EXECUTE [dbo].[U_BATCH_CREATE_TPLUS_SALEDELIVERY] @StartVoucherDate, @EndVoucherDate, @CurrentUserCode ";
+                SqlParameter[] parameters = new SqlParameter[] {
+                    new SqlParameter("@StartVoucherDate", StartVoucherDate.ToShortDateString()),
+                    new SqlParameter("@EndVoucherDate", EndVoucherDate.ToShortDateString()),
+                    new SqlParameter("@CurrentUserCode", CurrentUserCode ?? string.Empty)
+                };
+                DataTable dt = sqlHelper.GetDataTable(sSql, parameters);
+                return true;
+
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// 根据返利发货单范围 更新相关发货单，标记为否  
+        /// </summary>
+        /// <param name="StartVoucherDate"></param>
+        /// <param name="EndVoucherDate"></param>
+        /// <param name="CurrentUserCode"></param>
+        /// <returns></returns>
+        public bool ExecuteStoreProcduce_UpdateBackInvoiceFlag(DateTime StartVoucherDate, DateTime EndVoucherDate, string CurrentUserCode)
+        {
+            try
+            {
+                string sDBConnectionString = base.CompanyDBConnectionString;
+                SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 300);
+                // Dates are embedded as culture-formatted short date literals, so the database
+                // must accept the current culture's date format.
+                string sSql = string.Format("EXECUTE [dbo].[UF_UPDATE_BACK_INVOICE_FLAG] '{0}','{1}' ", StartVoucherDate.ToShortDateString(), EndVoucherDate.ToShortDateString());
+                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { });
+                return true;                
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+    }
+}
