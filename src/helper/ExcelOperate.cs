@@ -242,9 +242,8 @@ namespace ReadExcel.CSharp.helper
 
                 saveFileDialog.ShowDialog();
                 string str2 = saveFileDialog.FileName;
-                // The file is written only when the chosen name holds a drive colon; a cancelled
-                // dialog leaves the default name with no colon, so nothing is written.
-                if (str2.IndexOf(":") >= 0)
+                // A cancelled dialog leaves no rooted path, so nothing is written.
+                if (Path.IsPathRooted(str2))
                 {
                     FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write);
                     byte[] buffer = ms.ToArray();
@@ -343,7 +342,7 @@ namespace ReadExcel.CSharp.helper
 
             saveFileDialog.ShowDialog();
             string str2 = saveFileDialog.FileName;
-            if (str2.IndexOf(":") >= 0)
+            if (Path.IsPathRooted(str2))
             {
                 FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write);
                 byte[] buffer = ms.ToArray();

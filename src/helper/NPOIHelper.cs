@@ -102,8 +102,7 @@ namespace ReadExcel.CSharp.helper
 
                     if (boolHead)
                     {
-                        // The loop stops before LastRowNum, so the sheet's last row is never read.
-                        for (int j = dataStartIndex; j < sheet.LastRowNum; j++)
+                        for (int j = dataStartIndex; j <= sheet.LastRowNum; j++)
                         {
                             NPOI.HSSF.UserModel.HSSFRow row = (NPOI.HSSF.UserModel.HSSFRow)sheet.GetRow(j);
                             var celllist = row.Cells;

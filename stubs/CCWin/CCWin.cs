@@ -136,6 +136,8 @@ namespace CCWin.SkinControl
 
     public class SkinMenuStrip : MenuStrip
     {
+        /// <summary>Keeps the menu's own height: Mono's MenuStrip takes the height it is given.</summary>
+        public new Size Size { get { return base.Size; } set { base.Size = new Size(value.Width, base.Size.Height); } }
         public Color Arrow { get; set; }
         public Color Back { get; set; }
         public int BackRadius { get; set; }

@@ -557,5 +557,21 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
         }
 
         #endregion
+
+        /// <summary>
+        /// 返利报表：凭证日期区间内已复制发货单的返利明细，列别名即报表与导出Excel的列标题
+        /// </summary>
+        public DataTable GetFanliReportByDate(DateTime Start, DateTime End)
+        {
+            SqlHelper sqlHelper = new SqlHelper(base.CompanyDBConnectionString, 120);
+            string sSql = string.Format(@"select m.voucherdate as [单据日期], m.tp_ref_doccode as [发货单号],
+ m.customerCode as [客户编码], m.customerName as [客户名称], l.invCode as [存货编码], l.invName as [存货名称],
+ l.quantity as [数量], l.taxAmount as [含税金额], l.ref_fl_basis as [返利依据], l.ref_fl_value as [返利值],
+ l.fl_total_mny as [返利金额], l.fl_adjust_mny as [调整金额], l.fl_tax_mny as [含税返利金额]
+ from [{0}] m inner join [{1}] l on l.docUUID = m.UUID
+ where m.voucherdate >= @Start and m.voucherdate < @End order by m.voucherdate, m.tp_ref_doccode, l.id ", SaleDeliveryMain.TableName, SaleDeliveryLine1.TableName);
+            // 结束日期取次日零点之前，当天的单据都在区间内
+            return sqlHelper.GetDataTable(sSql, new SqlParameter("@Start", Start.Date), new SqlParameter("@End", End.Date.AddDays(1)));
+        }
     }
 }

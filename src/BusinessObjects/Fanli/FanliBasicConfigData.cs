@@ -33,11 +33,11 @@ namespace ReadExcel.CSharp.BusinessObjects.Fanli
         public int iDocVer { get; set; }
 
         /// <summary>
-        /// 数据校验：存货、客户类别必填，返利依据在列表内，返利值不小于0，开始日期不晚于结束日期
+        /// 数据校验：存货、客户类别必填，返利依据在列表内，返利值不小于0，开始日期不晚于结束日期；待删除的行不校验
         /// </summary>
         public bool CheckData(out string msg)
         {
-            msg = CheckRule(cInvCode, cBPGroupCode, cFanliBasis, cFanliValue, dActStartDate, dActEndDate);
+            msg = bIsDelete ? null : CheckRule(cInvCode, cBPGroupCode, cFanliBasis, cFanliValue, dActStartDate, dActEndDate);
             return string.IsNullOrEmpty(msg);
         }
 

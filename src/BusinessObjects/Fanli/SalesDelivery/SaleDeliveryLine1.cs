@@ -45,7 +45,7 @@ namespace ReadExcel.CSharp.BusinessObjects.Fanli.SalesDelivery
         public decimal fl_tax_rate { get; set; }
 
         /// <summary>
-        /// 数据校验：明细须属于发货单；须先计算返利；返利依据在列表内；税率不小于0；
+        /// 数据校验：明细须属于发货单；须先计算返利；返利依据为空（无返利明细）或在列表内；税率为0到1之间的小数（如0.13）；
         /// 含税返利 = 返利金额 + 调整金额
         /// </summary>
         public bool CheckData(out string msg)
@@ -57,8 +57,8 @@ namespace ReadExcel.CSharp.BusinessObjects.Fanli.SalesDelivery
                 msg = "请先计算返利！";
             else if (!string.IsNullOrEmpty(ref_fl_basis) && Array.IndexOf(ConstStrings.LIST_OF_FANLI_BASIS, ref_fl_basis) < 0)
                 msg = "返利依据必须是：" + string.Join("、", ConstStrings.LIST_OF_FANLI_BASIS) + "！";
-            else if (fl_tax_rate < 0)
-                msg = "返利税率不能小于0！";
+            else if (fl_tax_rate < 0 || fl_tax_rate >= 1)
+                msg = "返利税率必须在0到1之间（如0.13）！";
             else if (fl_tax_mny != fl_total_mny + fl_adjust_mny)
                 msg = "含税返利金额必须等于返利金额加调整金额！";
             return msg == null;
