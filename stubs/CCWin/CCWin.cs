@@ -23,6 +23,9 @@ namespace CCWin
         public MobileStyle Mobile { get; set; }
         public int Radius { get; set; }
         public Color MdiBackColor { get; set; }
+
+        /// <summary>The skin keeps its controls at their designed size when the form scales to the font.</summary>
+        protected override bool ScaleChildren { get { return false; } }
     }
 
     public static class MessageBoxEx
