@@ -49,13 +49,6 @@ namespace ReadExcel.CSharp.ReportViewer
             new ExcelOperate().Export(dgvReport, string.Format("返利报表{0:yyyyMMdd}-{1:yyyyMMdd}", dpStartDate.Value, dpEndDate.Value));
         }
 
-        private SkinButton NewButton(string text, EventHandler click)
-        {
-            SkinButton btn = new SkinButton() { BackColor = Color.Transparent, BaseColor = Color.DodgerBlue, BorderColor = Color.RoyalBlue, Size = new Size(100, 28), Text = text, UseVisualStyleBackColor = false };
-            btn.Click += click;
-            return btn;
-        }
-
         private void InitializeComponent()
         {
             this.flowLayoutPanel1 = new FlowLayoutPanel();
@@ -63,8 +56,8 @@ namespace ReadExcel.CSharp.ReportViewer
             this.dpStartDate = new DateTimePicker() { Format = DateTimePickerFormat.Short, Size = new Size(120, 21), Margin = new Padding(3, 6, 3, 3) };
             this.lblEndDate = new Label() { Text = "结束凭证日期：", Size = new Size(100, 30), TextAlign = ContentAlignment.MiddleRight };
             this.dpEndDate = new DateTimePicker() { Format = DateTimePickerFormat.Short, Size = new Size(120, 21), Margin = new Padding(3, 6, 3, 3) };
-            this.btnQuery = NewButton("查询", this.btnQuery_Click);
-            this.btnExport = NewButton("导出Excel", this.btnExport_Click);
+            this.btnQuery = ReadExcel.CSharp.Fanli.FormFanliDetailCfg.NewButton("查询", this.btnQuery_Click);
+            this.btnExport = ReadExcel.CSharp.Fanli.FormFanliDetailCfg.NewButton("导出Excel", this.btnExport_Click);
             this.dgvReport = new DataGridView();
             ((System.ComponentModel.ISupportInitialize)(this.dgvReport)).BeginInit();
             this.flowLayoutPanel1.SuspendLayout();

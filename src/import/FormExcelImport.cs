@@ -104,18 +104,11 @@ namespace ReadExcel.CSharp.import
                 "导入失败，未写入任何数据", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        private SkinButton NewButton(string text, EventHandler click)
-        {
-            SkinButton btn = new SkinButton() { BackColor = Color.Transparent, BaseColor = Color.DodgerBlue, BorderColor = Color.RoyalBlue, Size = new Size(100, 28), Text = text, UseVisualStyleBackColor = false };
-            btn.Click += click;
-            return btn;
-        }
-
         private void InitializeComponent()
         {
             this.flowLayoutPanel1 = new FlowLayoutPanel();
-            this.btnOpen = NewButton("选择文件", this.btnOpen_Click);
-            this.btnImport = NewButton("导入", this.btnImport_Click);
+            this.btnOpen = ReadExcel.CSharp.Fanli.FormFanliDetailCfg.NewButton("选择文件", this.btnOpen_Click);
+            this.btnImport = ReadExcel.CSharp.Fanli.FormFanliDetailCfg.NewButton("导入", this.btnImport_Click);
             this.lblFile = new SkinLabel() { AutoSize = true, BackColor = Color.Transparent, Padding = new Padding(8, 9, 0, 0), Text = "请选择返利规则导入模板（.xls）" };
             this.dgvPreview = new DataGridView();
             ((System.ComponentModel.ISupportInitialize)(this.dgvPreview)).BeginInit();
