@@ -7,6 +7,7 @@ dotnet build -v q -nologo tests/ReadExcel.CSharp.Tests.csproj
 DATA_DIR=$(mktemp -d)
 . scripts/standins.sh
 export MONO_IOMAP=all
+PACKAGES=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 xvfb-run -a -s "-screen 0 1280x800x24" \
-  mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   tests/bin/Debug/net48/ReadExcel.CSharp.Tests.dll -noshadow
