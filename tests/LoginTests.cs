@@ -21,6 +21,7 @@ namespace ReadExcel.CSharp.Tests
     {
         private static FormTPlusLogin OpenLogin()
         {
+            TestSession.WithoutUiContext();
             var login = new FormTPlusLogin();
             TestSession.Call(login, "FormTPlusLogin_Load", login, EventArgs.Empty);
             return login;

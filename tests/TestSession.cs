@@ -32,6 +32,17 @@ namespace ReadExcel.CSharp.Tests
             return model;
         }
 
+        /// <summary>
+        /// Leaves the test thread without a WinForms synchronization context: Mono's HTTP client (the
+        /// update check's WCF call) can resume on the context of the thread that waits for it, and
+        /// then times out after a minute.
+        /// </summary>
+        public static void WithoutUiContext()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+        }
+
         /// <summary>The checkout's root folder (stubs/, sql/), from where this file was compiled.</summary>
         public static string RepoRoot([System.Runtime.CompilerServices.CallerFilePath] string path = "")
         {
@@ -51,6 +62,7 @@ namespace ReadExcel.CSharp.Tests
         /// </summary>
         public static string AnswerDialogs(DialogResult answer, Action action)
         {
+            WithoutUiContext();
             var seen = new List<string>();
             var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             var timer = new Timer { Interval = 150 };

@@ -27,6 +27,7 @@ namespace ReadExcel.CSharp.Tests
         [Fact]
         public void NewerVersionShowsDetailsAndCancelCloses_StoppedServiceThrows()
         {
+            TestSession.WithoutUiContext();
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;

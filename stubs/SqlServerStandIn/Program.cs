@@ -52,16 +52,19 @@ class Session
 
     void Send(int type, W w)
     {
+        // One write for the whole response, so no packet header reaches the client apart from its data.
         var data = w.M.ToArray();
+        var packets = new MemoryStream();
         int off = 0; byte id = 1;
         do
         {
             int n = Math.Min(packetSize - 8, data.Length - off);
             bool last = off + n >= data.Length;
-            s.Write(new byte[] { (byte)type, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, id++, 0 });
-            s.Write(data, off, n);
+            packets.Write(new byte[] { (byte)type, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, id++, 0 });
+            packets.Write(data, off, n);
             off += n;
         } while (off < data.Length);
+        s.Write(packets.GetBuffer(), 0, (int)packets.Length);
     }
 
     static int U16(byte[] p, int o) => p[o] | p[o + 1] << 8;
