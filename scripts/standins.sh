@@ -8,7 +8,7 @@ dotnet build -v q -nologo stubs/SqlServerStandIn/SqlServerStandIn.csproj >/dev/n
 dotnet build -v q -nologo stubs/VersionWebServiceStandIn/VersionWebServiceStandIn.csproj >/dev/null
 dotnet stubs/SqlServerStandIn/bin/Debug/net10.0/SqlServerStandIn.dll "$SQL_PORT" "$DATA_DIR" &
 SQL_PID=$!
-dotnet stubs/VersionWebServiceStandIn/bin/Debug/net10.0/VersionWebServiceStandIn.dll "$VERSION_PORT" &
+dotnet stubs/VersionWebServiceStandIn/bin/Debug/net10.0/VersionWebServiceStandIn.dll "$VERSION_PORT" "$PWD/stubs/VersionWebServiceStandIn/versions.txt" &
 VERSION_PID=$!
 trap 'kill $SQL_PID $VERSION_PID 2>/dev/null' EXIT
 for port in $SQL_PORT $VERSION_PORT; do

@@ -1,6 +1,6 @@
 // Stands in for the update web service (VersionWebService.asmx): a SOAP 1.1 server on 127.0.0.1
 // answering GetHasUpdate, GetLastedVersion and GetVersionInfo from a versions file (read on every call).
-// Usage: dotnet VersionWebServiceStandIn.dll <port> [versionsFile]
+// Usage: dotnet VersionWebServiceStandIn.dll <port> <versionsFile>
 using System;
 using System.IO;
 using System.Linq;
@@ -9,7 +9,7 @@ using System.Security;
 using System.Text;
 using System.Xml.Linq;
 
-var file = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "versions.txt");
+var file = args[1];
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{args[0]}/");
 listener.Start();
