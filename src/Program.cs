@@ -28,6 +28,9 @@ namespace ReadExcel.CSharp
                 // default dialog; it must be set before any window or control is created, or the
                 // call throws.
                 Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                // Mono's HTTP client can resume the update check's blocking call on a WinForms
+                // synchronization context and time out; nothing here needs one, so none is installed.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 //处理UI线程异常
                 Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
 
