@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using ReadExcel.CSharp.BusinessApplications.Common;
 using ReadExcel.CSharp.BusinessApplications.Fanli;
 using ReadExcel.CSharp.BusinessObjects.Fanli;
+using ReadExcel.CSharp.BusinessObjects.Fanli.SalesDelivery;
 using ReadExcel.CSharp.helper;
+using ReadExcel.CSharp.utils;
 using Xunit;
 
 namespace ReadExcel.CSharp.Tests
@@ -152,6 +156,38 @@ namespace ReadExcel.CSharp.Tests
             Assert.Equal(0, HostRebateDeliveries());
             Assert.Equal(3, app.GetListsByDate(Start, End, false).Rows.Count);
             Assert.Equal(0, app.GetListsByDate(Start, End, true).Rows.Count);
+        }
+
+        [Fact]
+        public void SqlHelperThrowsErrorsCommitsMultiRowBatchesAndReturnsAnOpenReader()
+        {
+            TestSession.UseNewCompany();
+            var db = Db();
+            Assert.Throws<SqlException>(() => db.ExecuteNonQuery("update no_such_table set x = 1"));
+            Assert.Throws<SqlException>(() => db.ExecuteNonQuery("insert into no_such_table (x) values (@x)", new[] { new SqlParameter("@x", 1) }));
+            Assert.Equal(4, db.BatchExecuteNonQuery(new List<BatchSQL> { new BatchSQL { SqlString = "update AA_Partner set name = name + N'店'", SqlPrams = new OleDbParameter[0] } }));
+            using (var reader = db.ExecuteReader("select name from AA_Partner order by code"))
+            {
+                Assert.True(reader.Read());
+                Assert.EndsWith("店", reader.GetString(0));
+            }
+        }
+
+        [Fact]
+        public void DeliveryLinesMakeATableThatTheDebugConsolePrints()
+        {
+            TestSession.UseNewCompany();
+            var app = new FanliSalesDeliveryApp();
+            Assert.True(app.ExecuteStoreProcduce_GetApprovedSaleDeliveryOrder(Start, End));
+            DataTable table = new DataSetConvertor<SaleDeliveryLine1>().ListToDt(app.List_GetSaleDeliveryItemsBySingle(Uuid("XS-2019-07-001")));
+            Assert.Equal(typeof(DateTime), table.Columns["fl_exec_date"].DataType);
+            Assert.Equal(new object[] { "CP001", "PJ001" }, table.Rows.Cast<DataRow>().Select(r => r["invCode"]));
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { Debuger.WriteMessage(table); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("<invCode>PJ001</invCode>", output.ToString());
         }
     }
 }

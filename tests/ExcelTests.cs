@@ -9,6 +9,7 @@ using ReadExcel.CSharp.BusinessObjects.Fanli;
 using ReadExcel.CSharp.helper;
 using ReadExcel.CSharp.import;
 using ReadExcel.CSharp.ReportViewer;
+using NPOI.HSSF.UserModel;
 using Xunit;
 
 namespace ReadExcel.CSharp.Tests
@@ -33,6 +34,37 @@ namespace ReadExcel.CSharp.Tests
             };
             timer.Start();
             try { action(); } finally { timer.Stop(); timer.Dispose(); }
+        }
+
+        /// <summary>
+        /// Writes a sheet: a null row is left out (an empty row), a null value leaves its cell out;
+        /// "=…" is a formula, whose result is computed before saving.
+        /// </summary>
+        static string Sheet(params object[][] rows)
+        {
+            var book = new HSSFWorkbook();
+            var sheet = book.CreateSheet();
+            var dateStyle = book.CreateCellStyle();
+            dateStyle.DataFormat = book.CreateDataFormat().GetFormat("yyyy-mm-dd");
+            for (int i = 0; i < rows.Length; i++)
+            {
+                if (rows[i] == null) continue;
+                var row = sheet.CreateRow(i);
+                for (int j = 0; j < rows[i].Length; j++)
+                {
+                    object v = rows[i][j];
+                    if (v == null) continue;
+                    var cell = row.CreateCell(j);
+                    if (v is double) cell.SetCellValue((double)v);
+                    else if (v is DateTime) { cell.SetCellValue((DateTime)v); cell.CellStyle = dateStyle; }
+                    else if (((string)v).StartsWith("=")) cell.SetCellFormula(((string)v).Substring(1));
+                    else cell.SetCellValue((string)v);
+                }
+            }
+            HSSFFormulaEvaluator.EvaluateAllFormulaCells(book);
+            string path = NewPath();
+            using (var fs = File.Create(path)) book.Write(fs);
+            return path;
         }
 
         static FanliBasicConfigData Rule(string inv, string group, string basis, decimal value)
@@ -85,6 +117,44 @@ namespace ReadExcel.CSharp.Tests
             Assert.Equal(dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName), sheet.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("XS-2019-07-004", sheet.Rows[sheet.Rows.Count - 1]["发货单号"]);
             form.Dispose();
+        }
+
+        [Fact]
+        public void ExportKeepsLongNumbersAndLongTexts()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("编号", typeof(long));
+            dt.Columns.Add("说明");
+            dt.Rows.Add(5000000000L, new string('长', 300));
+            string path = NewPath();
+            new ExcelOperate().Export(dt, "导出", path);
+            Assert.Equal(new object[] { "5000000000", new string('长', 300) }, new NPOIHelper(path).ReadWorkSheetToDataTable(0, 2).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void ExcelOperateImportReadsTextNumbersDatesGapsAndEmptyRows()
+        {
+            string path = Sheet(new object[] { "存货编码", "数量", "开始日期" }, new object[] { "CP001", 5.0, new DateTime(2019, 7, 1) }, null, new object[] { "CP002", null, "2019-08-01" });
+            DataTable dt = new ExcelOperate().Import(path);
+            Assert.Equal(new[] { "存货编码", "数量", "开始日期" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "CP001", "5", new DateTime(2019, 7, 1).ToString() }, dt.Rows[0].ItemArray);
+            Assert.All(dt.Rows[1].ItemArray, v => Assert.Equal(DBNull.Value, v));
+            Assert.Equal(new object[] { "CP002", DBNull.Value, "2019-08-01" }, dt.Rows[2].ItemArray);
+        }
+
+        [Fact]
+        public void ImportPreviewPutsEachCellUnderItsCaptionWithFormulaResultsAndEmptyRows()
+        {
+            string path = Sheet(new object[] { "返利规则" }, new object[] { "存货编码", "返利值", "开始日期", "是否启用" },
+                new object[] { "CP001", "=2+3", null, "Y", 7.0 }, null, new object[] { "CP002", 1.0, "", "N" });
+            using (var form = new FormExcelImport())
+            {
+                TestSession.Call(form, "LoadFile", path);
+                var dt = (DataTable)TestSession.Field<DataGridView>(form, "dgvPreview").DataSource;
+                Assert.Equal(new object[] { "CP001", "5", DBNull.Value, "Y" }, dt.Rows[0].ItemArray);
+                Assert.All(dt.Rows[1].ItemArray, v => Assert.Equal(DBNull.Value, v));
+                Assert.Equal(new object[] { "CP002", "1", "", "N" }, dt.Rows[2].ItemArray);
+            }
         }
 
         static string Import(params string[] rows)

@@ -5,6 +5,7 @@ using ReadExcel.CSharp.BusinessApplications.Common;
 using ReadExcel.CSharp.BusinessApplications.Fanli;
 using ReadExcel.CSharp.BusinessObjects.Fanli;
 using ReadExcel.CSharp.Fanli;
+using ReadExcel.CSharp.utils;
 using Xunit;
 
 namespace ReadExcel.CSharp.Tests
@@ -118,6 +119,23 @@ namespace ReadExcel.CSharp.Tests
                 Assert.DoesNotContain("第1行", seen);
                 Assert.Empty(app.GetListsByItemCodeForList(inv, false));
             }
+        }
+
+        private class GridItem
+        {
+            public string cInvCode { get; set; }
+            public string Shown { get { return "shown"; } }
+        }
+
+        [Fact]
+        public void GridRowsMapOntoObjectsWithoutTheNewRowOrReadOnlyProperties()
+        {
+            var grid = new DataGridView();
+            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "code", DataPropertyName = "cInvCode" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "text", DataPropertyName = "Shown" });
+            grid.Rows.Add("CP001", "typed");
+            var items = DataGridViewPublicMethods.DirectSetValuesToBusinessObject<GridItem>(grid);
+            Assert.Equal(new[] { "CP001" }, items.Select(i => i.cInvCode));
         }
 
         [Fact]

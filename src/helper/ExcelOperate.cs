@@ -109,8 +109,8 @@ namespace ReadExcel.CSharp.helper
                         titleRow.CreateCell(column.Ordinal).SetCellValue(column.ColumnName);
                         titleRow.GetCell(column.Ordinal).CellStyle = style_title;
 
-                        // 列表头宽度
-                        sheet.SetColumnWidth(column.Ordinal, (arrColWidth[column.Ordinal] + 1) * 256);
+                        // 列表头宽度: at most 255 characters, the widest a sheet column can be
+                        sheet.SetColumnWidth(column.Ordinal, Math.Min(arrColWidth[column.Ordinal] + 1, 255) * 256);
 
                     }
                     titleRow = null;
@@ -155,10 +155,9 @@ namespace ReadExcel.CSharp.helper
                         case "System.Int32":
                         case "System.Int64":
                         case "System.Byte":
-                            // Int64 values are parsed as int, so numbers beyond the Int32 range
-                            // fail TryParse and are written as 0.
-                            int intV = 0;
-                            int.TryParse(drValue, out intV);
+                            // Parsed as long, so every Int64 value keeps its number.
+                            long intV = 0;
+                            long.TryParse(drValue, out intV);
                             newCell.SetCellValue(intV);
                             break;
                         case "System.Decimal"://浮点型
@@ -245,13 +244,14 @@ namespace ReadExcel.CSharp.helper
                 // A cancelled dialog leaves no rooted path, so nothing is written.
                 if (Path.IsPathRooted(str2))
                 {
-                    FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write);
-                    byte[] buffer = ms.ToArray();
-                    fileStream.Write(buffer, 0, buffer.Length);
-                    fileStream.Flush();
+                    using (FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write))
+                    {
+                        byte[] buffer = ms.ToArray();
+                        fileStream.Write(buffer, 0, buffer.Length);
+                        fileStream.Flush();
+                    }
 
                     ms.Dispose();
-                    fileStream.Dispose();
                 }
 
             }
@@ -292,19 +292,20 @@ namespace ReadExcel.CSharp.helper
             HSSFWorkbook hssfworkbook = new HSSFWorkbook();
             FileStream file = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
             hssfworkbook = new HSSFWorkbook(file);
+            file.Close();
             HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheetAt(0);
 
             System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
 
             HSSFRow headerRow = (HSSFRow)sheet.GetRow(0);
-            // LastCellNum is one past the last cell index, so the loop up to and including it asks
-            // for one cell more than the row holds.
+            // LastCellNum is one past the last cell index, so the loops stop before it.
             int cellCount = headerRow.LastCellNum;
 
-            for (int j = 0; j <= cellCount; j++)
+            for (int j = 0; j < cellCount; j++)
             {
+                // A gap in the header row gives an automatic column name.
                 HSSFCell cell = (HSSFCell)headerRow.GetCell(j);
-                dt.Columns.Add(cell.ToString());
+                dt.Columns.Add(Convert.ToString(cell));
             }
 
             for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
@@ -312,13 +313,15 @@ namespace ReadExcel.CSharp.helper
                 HSSFRow row = (HSSFRow)sheet.GetRow(i);
                 DataRow dataRow = dt.NewRow();
 
-                for (int j = row.FirstCellNum; j <= cellCount; j++)
+                // An empty row between data rows has no row object and stays an empty data row.
+                for (int j = row == null ? cellCount : row.FirstCellNum; j < cellCount; j++)
                 {
-                    // Each cell is read as a date and compared against the value converted from
-                    // the empty string; only dates that differ are stored, as text.
-                    if (DateTime.Compare(row.GetCell(j).DateCellValue, Convert.ToDateTime("")) != 0)
+                    // A date cell is stored as its date text, any other cell as its text; a
+                    // missing cell stays empty.
+                    ICell cell = row.GetCell(j);
+                    if (cell != null)
                     {
-                        dataRow[j] = row.GetCell(j).DateCellValue.ToString();
+                        dataRow[j] = cell.CellType == CellType.Numeric && DateUtil.IsCellDateFormatted(cell) ? cell.DateCellValue.ToString() : cell.ToString();
                     }
                 }
                 dt.Rows.Add(dataRow);
@@ -344,13 +347,14 @@ namespace ReadExcel.CSharp.helper
             string str2 = saveFileDialog.FileName;
             if (Path.IsPathRooted(str2))
             {
-                FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write);
-                byte[] buffer = ms.ToArray();
-                fileStream.Write(buffer, 0, buffer.Length);
-                fileStream.Flush();
+                using (FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write))
+                {
+                    byte[] buffer = ms.ToArray();
+                    fileStream.Write(buffer, 0, buffer.Length);
+                    fileStream.Flush();
+                }
 
                 ms.Dispose();
-                fileStream.Dispose();
             }
         }
     }

@@ -62,6 +62,8 @@ namespace ReadExcel.CSharp.helper
             NPOI.HSSF.UserModel.HSSFSheet sheet = null;
             DataTable data = new DataTable();
             bool boolHead=false;
+            // The sheet column of each header cell, in the order of the table's columns.
+            List<int> columnIndexes = new List<int>();
             try
             {
                 if (this.CurrentWorkbook != null)
@@ -84,6 +86,7 @@ namespace ReadExcel.CSharp.helper
                             // sit at columns 0 and 2 gives F1 and F3.
                             string ColumnName = "F" + (item.ColumnIndex + 1).ToString();
                             data.Columns.Add(new DataColumn(ColumnName));
+                            columnIndexes.Add(item.ColumnIndex);
                         }
 
                         boolHead = true;
@@ -96,6 +99,7 @@ namespace ReadExcel.CSharp.helper
 
                             string ColumnName = item.ToString();
                             data.Columns.Add(new DataColumn(ColumnName));
+                            columnIndexes.Add(item.ColumnIndex);
                         }
                         boolHead = true;
                     }
@@ -105,20 +109,29 @@ namespace ReadExcel.CSharp.helper
                         for (int j = dataStartIndex; j <= sheet.LastRowNum; j++)
                         {
                             NPOI.HSSF.UserModel.HSSFRow row = (NPOI.HSSF.UserModel.HSSFRow)sheet.GetRow(j);
-                            var celllist = row.Cells;
-                            List<Object> arrv = new List<object>();
-                            // Only cells that exist are added, so a row with gaps shifts its later
-                            // values into earlier columns.
+                            // An empty row between data rows has no row object and gives an empty
+                            // data row.
+                            var celllist = row != null ? row.Cells : new List<NPOI.SS.UserModel.ICell>();
+                            List<Object> arrv = new List<object>(new object[data.Columns.Count]);
+                            // Each value goes to the column of the header cell above it, so a
+                            // missing cell leaves its column empty; a cell outside the header's
+                            // columns is left out.
                             foreach (NPOI.HSSF.UserModel.HSSFCell item in celllist)
                             {
+                                int iCol = columnIndexes.IndexOf(item.ColumnIndex);
+                                if (iCol < 0)
+                                    continue;
                                 Object cellV = null;
 
+                                // A formula cell is read by the type of its computed result.
                                 NPOI.SS.UserModel.CellType ct = (NPOI.SS.UserModel.CellType)item.CellType;
+                                if (ct == NPOI.SS.UserModel.CellType.Formula)
+                                    ct = item.CachedFormulaResultType;
                                 switch (ct)
                                 {
                                     case NPOI.SS.UserModel.CellType.Numeric://NUMERIC:   
                                         {
-                                            var iColName = data.Columns[item.ColumnIndex].ToString();
+                                            var iColName = data.Columns[iCol].ToString();
                                             // A numeric cell is read as a date only when its
                                             // column name contains "日期"; all other numbers stay
                                             // doubles.
@@ -136,7 +149,7 @@ namespace ReadExcel.CSharp.helper
                                         cellV = item.StringCellValue;
                                         break;
                                     case NPOI.SS.UserModel.CellType.Formula:
-                                        // Formula cells keep the formula text, not its result.
+                                        // Not reached: a formula cell takes its result's type above.
                                         cellV = item.CellFormula;
                                         break;
                                     case NPOI.SS.UserModel.CellType.Blank:
@@ -152,7 +165,7 @@ namespace ReadExcel.CSharp.helper
                                         cellV = item.ToString();
                                         break;
                                 }
-                                arrv.Add(cellV);
+                                arrv[iCol] = cellV;
                             }
                             data.Rows.Add(arrv.ToArray());// 将该数组作为一条数据插入到data这个数据集中
                         }

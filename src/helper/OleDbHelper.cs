@@ -94,10 +94,10 @@ namespace ReadExcel.CSharp.helper
         public int GetScalar(string sql)
         {
             OleDbCommand cmd = new OleDbCommand(sql, Connection);
-            // ExecuteScalar returns null when there are no rows, so ToString then throws. A DBNull
-            // value gives an empty string, which Int32.Parse rejects. Any non-integer text, such
-            // as "3.5", also makes Parse throw.
-            int rows = Int32.Parse(cmd.ExecuteScalar().ToString());
+            // No row (null) or a NULL value (DBNull) gives 0; a number that is not whole, such as
+            // 3.5, is rounded to the nearest int.
+            object value = cmd.ExecuteScalar();
+            int rows = value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
             return rows;
         }
 
@@ -298,7 +298,7 @@ namespace ReadExcel.CSharp.helper
             catch (Exception)
             {
                 ts.Rollback();
-                return 0;
+                throw;
             }
             finally
             {

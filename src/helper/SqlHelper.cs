@@ -77,7 +77,7 @@ namespace ReadExcel.CSharp.helper
                 catch
                 {
                     trans.Rollback();
-                    return 0;
+                    throw;
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace ReadExcel.CSharp.helper
                 catch (Exception)
                 {
                     trans.Rollback();
-                    return 0;
+                    throw;
                 }
             }
 
@@ -196,7 +196,7 @@ namespace ReadExcel.CSharp.helper
                     }
 
 
-                    if (result == batchSql.Count)
+                    if (rowIndex == batchSql.Count)
                     {
                         trans.Commit();
                         return result;
@@ -346,18 +346,18 @@ namespace ReadExcel.CSharp.helper
         /// <returns></returns>
         public SqlDataReader ExecuteReader(string safeSql)
         {
-            using (SqlConnection conn = new SqlConnection(this.connectionString))
+            SqlConnection conn = new SqlConnection(this.connectionString);
+            //使用使用直接获取reader 会导致conntection一直占着连接
+            // The reader needs its connection open, so the connection closes with the reader and
+            // the caller must close the reader.
+            if (conn.State != ConnectionState.Open)
             {
-                //使用使用直接获取reader 会导致conntection一直占着连接
-                if (conn.State != ConnectionState.Open)
-                {
-                    conn.Open();
-                }
-
-                SqlCommand cmd = new SqlCommand(safeSql, conn);
-                SqlDataReader reader = cmd.ExecuteReader();
-                return reader;
+                conn.Open();
             }
+
+            SqlCommand cmd = new SqlCommand(safeSql, conn);
+            SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            return reader;
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ namespace ReadExcel.CSharp.helper
         #endregion
 
         /// <summary>
-        /// Runs in a transaction and returns 0 on any error.
+        /// Runs in a transaction; an error rolls it back and is thrown to the caller.
         /// </summary>
         public int ExecuteSql(string safeSql, SqlParameter[] values)
         {

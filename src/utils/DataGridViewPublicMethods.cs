@@ -43,6 +43,9 @@ namespace ReadExcel.CSharp.utils
             IList<KeyValuePair<string, string>> columnMaps = GetControlColumnsAndDataSetColumns(dgv);
             foreach (DataGridViewRow dr in dgv.Rows)
             {
+                // The grid's blank row for adding a new one holds no data.
+                if (dr.IsNewRow)
+                    continue;
                 // For a value type T each property write lands on a boxed copy, so the added item
                 // keeps its default values.
                 T model = typeof(T).IsValueType ? default(T) : new T();
@@ -51,10 +54,10 @@ namespace ReadExcel.CSharp.utils
                 foreach (var pair in columnMaps)
                 {
                     // Names match case-insensitively; the first property found wins, and columns
-                    // with no matching property are skipped.
+                    // with no matching or no writable property are skipped.
                     PropertyInfo property = properties.Where(c => c.Name.ToUpper().Equals(pair.Value.ToUpper()))
                         .FirstOrDefault();
-                    if (null != property)
+                    if (null != property && property.CanWrite)
                     {
                         // The cell value is assigned as is, so a cell whose type differs from the
                         // property type makes SetValue throw.

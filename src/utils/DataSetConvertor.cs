@@ -20,7 +20,8 @@ namespace ReadExcel.CSharp.utils
         {
             var props = typeof(T).GetProperties();//获取转入T的类型的属性，生成列头
             var dt = new DataTable();
-            dt.Columns.AddRange(props.Select(p => new DataColumn(p.Name, p.PropertyType)).ToArray());//创建列,构造列头
+            // A nullable property's column takes the underlying type, which DataColumn accepts.
+            dt.Columns.AddRange(props.Select(p => new DataColumn(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType)).ToArray());//创建列,构造列头
             // Count() and ElementAt(i) walk the sequence again on each call, so a lazily built
             // collection is enumerated once per row and per property.
             if (collection.Count() > 0)

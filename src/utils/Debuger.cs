@@ -35,9 +35,10 @@ namespace ReadExcel.CSharp.utils
             // ToString.
             if (message.GetType().Equals(typeof(DataTable)))
             {
-                DataTable dataTable = message as DataTable;
-                // The whole owning DataSet is printed, and a table not in a DataSet makes DataSet
-                // null here.
+                // A copy of the table is printed in a DataSet of its own, so the table need not
+                // belong to a DataSet and only this table is printed.
+                DataTable dataTable = (message as DataTable).Copy();
+                new DataSet().Tables.Add(dataTable);
                 Console.WriteLine(dataTable.DataSet.GetXml());
             }
             else
@@ -53,7 +54,8 @@ namespace ReadExcel.CSharp.utils
         {
             if (message.GetType().Equals(typeof(DataTable)))
             {
-                DataTable dataTable = message as DataTable;
+                DataTable dataTable = (message as DataTable).Copy();
+                new DataSet().Tables.Add(dataTable);
                 Console.Write(dataTable.DataSet.GetXml());
             }
             else
