@@ -73,15 +73,16 @@ namespace ReadExcel.CSharp
             TPlusAccountModel tplusAccountModel = new TPlusAccountModel();
             tplusAccountModel.Name = stxUserName.Text;
             tplusAccountModel.Password = stxPassword.Text;
-            // The combo's ValueMember is cAcc_Num, so SelectedValue holds the account number.
-            tplusAccountModel.cAcc_Num = Convert.ToInt32(scbAccount.SelectedValue.ToString());
+            // The combo's ValueMember is cAcc_Num, so SelectedValue holds the account number. With
+            // no account selected it is null: account 0, which no user has, so the login fails.
+            tplusAccountModel.cAcc_Num = Convert.ToInt32(scbAccount.SelectedValue);
             tplusAccountModel.dBizDate = sdpBizDate.text.Trim();
             // Takes DsName from the row of the bound account table whose cAcc_Num matches the
-            // selection. It is empty when no table was loaded.
+            // selection. It is empty when no table was loaded, and null when no row matches.
             tplusAccountModel.DsName =
                 this.dt_acccounts == null ? string.Empty : this.dt_acccounts.Rows.Cast<DataRow>()
-                .Where(c => c["cAcc_Num"].ToString().Equals(scbAccount.SelectedValue.ToString()))
-                .FirstOrDefault()["DsName"].ToString();
+                .Where(c => c["cAcc_Num"].ToString().Equals(Convert.ToString(scbAccount.SelectedValue)))
+                .FirstOrDefault()?["DsName"].ToString();
             TPlusSystemApplication tsApp = new TPlusSystemApplication();
             System.Data.DataTable userInfoTable = tsApp.GetUserInfo(tplusAccountModel);
             // RealName and GroupName stay unset unless the user lookup returns at least one row.

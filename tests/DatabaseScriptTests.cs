@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ReadExcel.CSharp.BusinessApplications.Common;
 using ReadExcel.CSharp.BusinessApplications.Fanli;
 using ReadExcel.CSharp.BusinessObjects.Fanli;
@@ -156,6 +158,41 @@ namespace ReadExcel.CSharp.Tests
             Assert.Equal(0, HostRebateDeliveries());
             Assert.Equal(3, app.GetListsByDate(Start, End, false).Rows.Count);
             Assert.Equal(0, app.GetListsByDate(Start, End, true).Rows.Count);
+        }
+
+        /// <summary>日/月/年的区域设置下，各批处理只处理所选期间（七月），八月的发货单不受影响</summary>
+        [Fact]
+        public void DateRangesHoldUnderADayFirstCulture()
+        {
+            TestSession.UseNewCompany();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                DateTime aug1 = new DateTime(2019, 8, 1), aug31 = new DateTime(2019, 8, 31);
+                var app = new FanliSalesDeliveryApp();
+                var order = new TplusFanliOrderApp();
+                Func<string, string> flag = code => app.GetListsBySingle(code).Single().tp_back_flag;
+                string msg;
+                FetchWithRules();
+                Assert.Equal(3, app.GetLists().Rows.Count);
+                Assert.True(app.ExecuteStoreProcduce_GetApprovedSaleDeliveryOrder(aug1, aug31));
+                Assert.True(new FanliDetailConfigApp().ExecuteStoreProcduce_GetFanliDetailDatas(Start, aug31, End));
+                app.ExecuteStoreProcduce_Compute_Fanli_Amount("", Start, End, "demo", out msg);
+                Assert.Null(app.List_GetSaleDeliveryItemsBySingle(Uuid("XS-2019-08-001"))[0].fl_exec_date);
+                app.ExecuteStoreProcduce_Compute_Fanli_Amount("", aug1, aug31, "demo", out msg);
+
+                Assert.True(order.ExecuteStoreProcduce_BatchCreateTplusFanliOrder(Start, End, "demo"));
+                Assert.Equal(new[] { "Y", "N" }, new[] { flag("XS-2019-07-001"), flag("XS-2019-08-001") });
+                Assert.Equal(0, app.GetListsByDate(aug1, aug31, true).Rows.Count);
+                Assert.True(order.ExecuteStoreProcduce_BatchCreateTplusFanliOrder(aug1, aug31, "demo"));
+                Assert.True(order.ExecuteStoreProcduce_UpdateBackInvoiceFlag(Start, End, "demo"));
+                Assert.Equal(new[] { "N", "Y" }, new[] { flag("XS-2019-07-001"), flag("XS-2019-08-001") });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -81,6 +81,17 @@ namespace ReadExcel.CSharp.Tests
         }
 
         [Fact]
+        public void Login_with_no_account_to_choose_fails_with_its_message()
+        {
+            var login = OpenLogin();
+            login.Show();
+            var accounts = TestSession.Field<SkinComboBox>(login, "scbAccount");
+            accounts.DataSource = ((DataTable)accounts.DataSource).Clone();
+            Assert.Contains("登陆失败！", Login(login, "demo", "123456"));
+            login.Close();
+        }
+
+        [Fact]
         public void Debug_start_opens_the_console_and_the_login_whose_settings_button_opens_notepad_and_exits()
         {
             var notepadLog = Path.GetTempFileName();

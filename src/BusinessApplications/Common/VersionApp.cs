@@ -26,6 +26,7 @@ namespace ReadExcel.CSharp.BusinessApplications.Common
             {
                 version = client.GetLastedVersion();
             }
+            client.Close();
             return version;
         }
 
@@ -38,6 +39,7 @@ namespace ReadExcel.CSharp.BusinessApplications.Common
         {
             VersionWebServiceSoapClient client = new VersionWebServiceSoapClient();
             var update_message = client.GetVersionInfo(version);
+            client.Close();
             return update_message;
         }
 

@@ -68,11 +68,11 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
 
         public DataTable GetListsByDate(DateTime Start, DateTime End, bool IsCreateFanli)
         {
-            // Start and End are formatted with the current culture's default DateTime text and
-            // keep their time parts. The upper bound therefore includes only rows up to that exact
-            // moment. IsCreateFanli maps to the flag values Y and N.
-            string conditionStrings = string.Format(" AND voucherdate >= '{0}' AND voucherdate <= '{1}' and tp_back_flag = '{2}' ", Start, End,IsCreateFanli?"Y":"N");
-            return GetLists(conditionStrings);
+            // Start and End go as datetime parameters and keep their time parts. The upper bound
+            // therefore includes only rows up to that exact moment. IsCreateFanli maps to the flag
+            // values Y and N.
+            string conditionStrings = string.Format(" AND voucherdate >= @Start AND voucherdate <= @End and tp_back_flag = '{0}' ", IsCreateFanli?"Y":"N");
+            return GetListsWithParameters(conditionStrings, new SqlParameter[] { new SqlParameter("@Start", Start), new SqlParameter("@End", End) });
         }
 
         /// <summary>
@@ -170,8 +170,8 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
 
         /// <summary>
         /// Same procedure as ExecuteGetSalesDelivery, but only exactly zero counts as success, so
-        /// negative results fail here while they pass there. Dates use ToShortDateString, which
-        /// follows the current culture's short date format.
+        /// negative results fail here while they pass there. Dates go as datetime parameters,
+        /// without their time of day.
         /// </summary>
         public bool ExecuteStoreProcduce_GetApprovedSaleDeliveryOrder(DateTime StartDate, DateTime EndDate)
         {
@@ -179,8 +179,8 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
             {
                 string sDBConnectionString = base.CompanyDBConnectionString;
                 SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 180);
-                string sSql = string.Format("EXECUTE [dbo].[U_FANLI_GET_APPROVED_SALEDELIVERY_BYDATE] '{0}','{1}' ", StartDate.ToShortDateString(), EndDate.ToShortDateString());
-                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { });
+                string sSql = "EXECUTE [dbo].[U_FANLI_GET_APPROVED_SALEDELIVERY_BYDATE] @StartDate, @EndDate ";
+                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { new SqlParameter("@StartDate", StartDate.Date), new SqlParameter("@EndDate", EndDate.Date) });
                 if (dt.Rows.Count > 0)
                 {
                     int iResult = Convert.ToInt32(dt.Rows[0][0].ToString());
@@ -215,8 +215,8 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
                 string sSql = "EXECUTE [dbo].[U_FANLI_COMPUTE_AMMOUNT] @DocUUID, @StartDate, @EndDate, @CurrentUserID ";
                 SqlParameter[] parameters = new SqlParameter[] {
                     new SqlParameter("@DocUUID", DocUUID ?? string.Empty),
-                    new SqlParameter("@StartDate", StartDate.ToShortDateString()),
-                    new SqlParameter("@EndDate", EndDate.ToShortDateString()),
+                    new SqlParameter("@StartDate", StartDate.Date),
+                    new SqlParameter("@EndDate", EndDate.Date),
                     new SqlParameter("@CurrentUserID", CurrentUserID ?? string.Empty)
                 };
                 DataTable dt = sqlHelper.GetDataTable(sSql, parameters);

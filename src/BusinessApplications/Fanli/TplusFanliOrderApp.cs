@@ -27,8 +27,8 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
                 SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 300);
                 string sSql = "EXECUTE [dbo].[U_BATCH_CREATE_TPLUS_SALEDELIVERY] @StartVoucherDate, @EndVoucherDate, @CurrentUserCode ";
                 SqlParameter[] parameters = new SqlParameter[] {
-                    new SqlParameter("@StartVoucherDate", StartVoucherDate.ToShortDateString()),
-                    new SqlParameter("@EndVoucherDate", EndVoucherDate.ToShortDateString()),
+                    new SqlParameter("@StartVoucherDate", StartVoucherDate.Date),
+                    new SqlParameter("@EndVoucherDate", EndVoucherDate.Date),
                     new SqlParameter("@CurrentUserCode", CurrentUserCode ?? string.Empty)
                 };
                 DataTable dt = sqlHelper.GetDataTable(sSql, parameters);
@@ -54,10 +54,9 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
             {
                 string sDBConnectionString = base.CompanyDBConnectionString;
                 SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 300);
-                // Dates are embedded as culture-formatted short date literals, so the database
-                // must accept the current culture's date format.
-                string sSql = string.Format("EXECUTE [dbo].[UF_UPDATE_BACK_INVOICE_FLAG] '{0}','{1}' ", StartVoucherDate.ToShortDateString(), EndVoucherDate.ToShortDateString());
-                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { });
+                // Dates go as datetime parameters, without their time of day.
+                string sSql = "EXECUTE [dbo].[UF_UPDATE_BACK_INVOICE_FLAG] @StartDate, @EndDate ";
+                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { new SqlParameter("@StartDate", StartVoucherDate.Date), new SqlParameter("@EndDate", EndVoucherDate.Date) });
                 return true;                
             }
             catch (Exception ex)
