@@ -148,10 +148,6 @@ namespace ReadExcel.CSharp.helper
                                     case NPOI.SS.UserModel.CellType.String://STRING:   
                                         cellV = item.StringCellValue;
                                         break;
-                                    case NPOI.SS.UserModel.CellType.Formula:
-                                        // Not reached: a formula cell takes its result's type above.
-                                        cellV = item.CellFormula;
-                                        break;
                                     case NPOI.SS.UserModel.CellType.Blank:
                                         cellV = "";
                                         break;
