@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 
 using System.IO;
-using System.Runtime.CompilerServices;
 
 using System.Data;
 using System.Data.SqlClient;
@@ -207,23 +206,20 @@ namespace ReadExcel.CSharp.helper
             {
                 int i;
                 DataTable dt = new DataTable();
-                int count = DGV.Columns.Count - 1;
-                for (i = 0; i <= count; i++)
+                for (i = 0; i <= DGV.Columns.Count - 1; i++)
                 {
                     // Column names come from the header text; two columns with the same header
                     // text make DataTable throw a duplicate-name exception.
                     DataColumn dc = new DataColumn(DGV.Columns[i].HeaderText.ToString());
                     dt.Columns.Add(dc);
                 }
-                int num2 = DGV.Rows.Count - 1;
-                for (i = 0; i <= num2; i++)
+                for (i = 0; i <= DGV.Rows.Count - 1; i++)
                 {
                     DataRow dr = dt.NewRow();
-                    int num3 = DGV.Columns.Count - 1;
-                    for (int j = 0; j <= num3; j++)
+                    for (int j = 0; j <= DGV.Columns.Count - 1; j++)
                     {
                         // Null cell values become an empty string through Convert.ToString.
-                        dr[j] = Convert.ToString(RuntimeHelpers.GetObjectValue(DGV.Rows[i].Cells[j].Value));
+                        dr[j] = Convert.ToString(DGV.Rows[i].Cells[j].Value);
                     }
                     dt.Rows.Add(dr);
                 }
@@ -240,11 +236,11 @@ namespace ReadExcel.CSharp.helper
                 };
 
                 saveFileDialog.ShowDialog();
-                string str2 = saveFileDialog.FileName;
+                string fileName = saveFileDialog.FileName;
                 // A cancelled dialog leaves no rooted path, so nothing is written.
-                if (Path.IsPathRooted(str2))
+                if (Path.IsPathRooted(fileName))
                 {
-                    using (FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write))
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                     {
                         byte[] buffer = ms.ToArray();
                         fileStream.Write(buffer, 0, buffer.Length);
@@ -344,10 +340,10 @@ namespace ReadExcel.CSharp.helper
             };
 
             saveFileDialog.ShowDialog();
-            string str2 = saveFileDialog.FileName;
-            if (Path.IsPathRooted(str2))
+            string fileName = saveFileDialog.FileName;
+            if (Path.IsPathRooted(fileName))
             {
-                using (FileStream fileStream = new FileStream(str2, FileMode.Create, FileAccess.Write))
+                using (FileStream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                 {
                     byte[] buffer = ms.ToArray();
                     fileStream.Write(buffer, 0, buffer.Length);
