@@ -116,7 +116,6 @@ namespace ReadExcel.CSharp
             // Every entry goes to the same ErrLog.txt and is appended, so the file keeps growing
             // across runs.
             string fileName = System.IO.Path.Combine(Application.StartupPath, "ErrLog", "ErrLog.txt");
-            bool isExist = System.IO.File.Exists(fileName);
 
             using (StreamWriter sw = File.AppendText(fileName))
             {

@@ -291,8 +291,6 @@ namespace ReadExcel.CSharp.helper
             file.Close();
             HSSFSheet sheet = (HSSFSheet)hssfworkbook.GetSheetAt(0);
 
-            System.Collections.IEnumerator rows = sheet.GetRowEnumerator();
-
             HSSFRow headerRow = (HSSFRow)sheet.GetRow(0);
             // LastCellNum is one past the last cell index, so the loops stop before it.
             int cellCount = headerRow.LastCellNum;

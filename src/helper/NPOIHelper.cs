@@ -72,14 +72,12 @@ namespace ReadExcel.CSharp.helper
                 }
                 if (sheet != null)
                 {
-                    int TotalRowCount = sheet.LastRowNum;
                     int indexSheet = dataStartIndex - 1;
 
 
                     if (indexSheet < 0)
                     {
                         NPOI.HSSF.UserModel.HSSFRow firstRow = (NPOI.HSSF.UserModel.HSSFRow)sheet.GetRow(0);
-                        int cellCount = firstRow.Cells.Count;
                         foreach (NPOI.HSSF.UserModel.HSSFCell item in firstRow.Cells)
                         {
                             // Names follow the cell's column index plus one, so a row whose cells
@@ -124,7 +122,7 @@ namespace ReadExcel.CSharp.helper
                                 Object cellV = null;
 
                                 // A formula cell is read by the type of its computed result.
-                                NPOI.SS.UserModel.CellType ct = (NPOI.SS.UserModel.CellType)item.CellType;
+                                NPOI.SS.UserModel.CellType ct = item.CellType;
                                 if (ct == NPOI.SS.UserModel.CellType.Formula)
                                     ct = item.CachedFormulaResultType;
                                 switch (ct)

@@ -342,9 +342,6 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
       ,[dUpdate] = @dUpdate
       ,[iDocVer] = ISNULL(iDocVer, 0) + 1
  WHERE [UUID] = @UUID ;";
-            //修改时变量
-            List<SqlParameter> paramsForUpdateMain = new List<SqlParameter>();
-
             try
             {
                 //对提交的返利发货单明细组进行分组，以确定返利发货单主表组

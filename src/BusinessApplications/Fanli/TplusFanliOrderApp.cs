@@ -1,7 +1,6 @@
 using ReadExcel.CSharp.BusinessApplications.Common;
 using ReadExcel.CSharp.helper;
 using System;
-using System.Data;
 using System.Data.SqlClient;
 
 
@@ -31,7 +30,7 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
                     new SqlParameter("@EndVoucherDate", EndVoucherDate.Date),
                     new SqlParameter("@CurrentUserCode", CurrentUserCode ?? string.Empty)
                 };
-                DataTable dt = sqlHelper.GetDataTable(sSql, parameters);
+                sqlHelper.GetDataTable(sSql, parameters);
                 return true;
 
             }
@@ -56,7 +55,7 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
                 SqlHelper sqlHelper = new SqlHelper(sDBConnectionString, 300);
                 // Dates go as datetime parameters, without their time of day.
                 string sSql = "EXECUTE [dbo].[UF_UPDATE_BACK_INVOICE_FLAG] @StartDate, @EndDate ";
-                DataTable dt = sqlHelper.GetDataTable(sSql, new SqlParameter[] { new SqlParameter("@StartDate", StartVoucherDate.Date), new SqlParameter("@EndDate", EndVoucherDate.Date) });
+                sqlHelper.GetDataTable(sSql, new SqlParameter[] { new SqlParameter("@StartDate", StartVoucherDate.Date), new SqlParameter("@EndDate", EndVoucherDate.Date) });
                 return true;                
             }
             catch (Exception ex)
