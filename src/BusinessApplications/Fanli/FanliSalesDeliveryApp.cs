@@ -71,7 +71,7 @@ namespace ReadExcel.CSharp.BusinessApplications.Fanli
             // Start and End go as datetime parameters and keep their time parts. The upper bound
             // therefore includes only rows up to that exact moment. IsCreateFanli maps to the flag
             // values Y and N.
-            string conditionStrings = string.Format(" AND voucherdate >= @Start AND voucherdate <= @End and tp_back_flag = '{0}' ", IsCreateFanli?"Y":"N");
+            string conditionStrings = string.Format(" AND voucherdate >= @Start AND voucherdate <= @End and tp_back_flag = '{0}' ", IsCreateFanli ? ConstStrings.FLAG_YES : ConstStrings.FLAG_NO);
             return GetListsWithParameters(conditionStrings, new SqlParameter[] { new SqlParameter("@Start", Start), new SqlParameter("@End", End) });
         }
 
