@@ -15,7 +15,7 @@ using Xunit;
 namespace ReadExcel.CSharp.Tests
 {
     /// <summary>
-    /// J8 存货与客户返利明细, J9 返利参与客户配置, J10 批量修改客户返利明细, on the seed's customers:
+    /// 存货与客户返利明细, 返利参与客户配置, 批量修改客户返利明细, on the seed's customers:
     /// class 01 批发客户 holds C001, C002 and (in its subclass 0101) C004; class 02 零售客户 holds C003.
     /// </summary>
     public class FanliDetailConfigTests

@@ -14,8 +14,8 @@ using Xunit;
 namespace ReadExcel.CSharp.Tests
 {
     /// <summary>
-    /// The start, the login window and the main window's own jobs (J1–J6, J14, J16, J17), on the
-    /// SQL Server stand-in's seed.
+    /// The start, the login window and the main window's own jobs (account details, the window
+    /// list, 疑难解答, 关于, the error log), on the SQL Server stand-in's seed.
     /// </summary>
     public class LoginTests
     {
@@ -64,12 +64,12 @@ namespace ReadExcel.CSharp.Tests
             var welcome = TestSession.Field<LinkLabel>(main, "lnkCurrentAccount");
             Assert.Equal("欢迎您，演示用户", welcome.Text);
 
-            // J5: the welcome link shows the account details.
+            // The welcome link shows the account details.
             TestSession.Call(main, "lnkCurrentAccount_LinkClicked", welcome, null);
             var tip = TestSession.Field<ToolTip>(main, "tipCurrentAccount");
             Assert.Contains("数据库：\tUFTData_001", TestSession.Field<Control>(tip, "tooltip_window").Text);
 
-            // J6: open windows are listed under 窗口; closing the main window shows the login again.
+            // Open windows are listed under 窗口; closing the main window shows the login again.
             TestSession.Call(main, "疑难解答ToolStripMenuItem_Click", main, EventArgs.Empty);
             var windows = TestSession.Field<ToolStripMenuItem>(main, "窗口ToolStripMenuItem");
             windows.ShowDropDown();
